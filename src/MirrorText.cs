@@ -1,0 +1,27 @@
+using UnityEngine;
+using TMPro;
+
+
+/// <summary>
+/// Copies another label's text into this one every frame, so the mirror always shows whatever the
+/// original currently shows.
+/// </summary>
+[RequireComponent(typeof(TMPro.TextMeshProUGUI))]
+public class MirrorText : MonoBehaviour
+{
+    public TMPro.TextMeshProUGUI original;
+
+    TMPro.TextMeshProUGUI own;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        own = GetComponent<TMPro.TextMeshProUGUI>();
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        own.text = original.text;
+    }
+}

@@ -12,7 +12,7 @@ while (true)
     Thread.Sleep(20);
 }
 
-// The scene's objects, with their public fields wired as the inspector would.
+// The scene, wired as the inspector would.
 public class Scene
 {
     public readonly GameObject manager = new(), status = new(), mirror = new(), webRTC = new();

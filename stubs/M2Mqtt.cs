@@ -10,7 +10,6 @@ namespace uPLibrary.Networking.M2Mqtt
     {
         readonly IMqttClient client = new MqttClientFactory().CreateMqttClient();
 
-        // Connects at once; messages go to the handler on MQTTnet's thread.
         public MqttClient(string brokerHostName, Action<string, byte[]> received)
         {
             client.ApplicationMessageReceivedAsync += e =>

@@ -13,7 +13,7 @@ public class ScriptsTests
 
     public ScriptsTests() => broker = new("localhost", (topic, message) => published.Enqueue(topic + " " + Encoding.UTF8.GetString(message)));
 
-    // Rooms named "lab", created in the month of their id.
+    // Each room is "id host", named "lab" and created in the month of its id.
     void PublishRooms(params string[] idsAndHosts) => broker.Publish("narvibrain/multiuser/roomlist", Encoding.UTF8.GetBytes(
         "{\"rooms\":[" + string.Join(",", idsAndHosts.Select(room => $"{{\"name\":\"lab\",\"id\":\"{room[0]}\",\"created\":\"2026-0{room[0]}\",\"host\":\"{room[2..]}\"}}")) + "]}"));
 

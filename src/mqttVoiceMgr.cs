@@ -152,10 +152,11 @@ public class mqttVoiceMgr : M2MqttUnity.M2MqttUnityClient
             IPHostEntry host;
 
             host = Dns.GetHostEntry(Dns.GetHostName());
+            // Publishes the second resolved address, or the only one.
+            var address = host.AddressList.ElementAtOrDefault(1) ?? host.AddressList[0];
             
-            Debug.Log(host.AddressList[1]);
-            // Publishes the second resolved address, so the host needs at least two.
-            client.Publish("narvibrain/" + room + "/holoIP", Encoding.UTF8.GetBytes(host.AddressList[1].ToString()));
+            Debug.Log(address);
+            client.Publish("narvibrain/" + room + "/holoIP", Encoding.UTF8.GetBytes(address.ToString()));
             StatusText.text = String.Format("Room: {0}\nNo. in room: {1}\n", 
                                                                             room, 
                                                                             comms.Players.Count(ps => ps.Rooms.Contains(room)));

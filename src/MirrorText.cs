@@ -6,17 +6,17 @@ using TMPro;
 /// Copies another label's text into this one every frame, so the mirror always shows whatever the
 /// original currently shows.
 /// </summary>
-[RequireComponent(typeof(TMPro.TextMeshProUGUI))]
+[RequireComponent(typeof(TextMeshProUGUI))]
 public class MirrorText : MonoBehaviour
 {
-    public TMPro.TextMeshProUGUI original;
+    public TextMeshProUGUI original;
 
-    TMPro.TextMeshProUGUI own;
+    TextMeshProUGUI own;
 
     // Start is called before the first frame update
     void Start()
     {
-        own = GetComponent<TMPro.TextMeshProUGUI>();
+        own = GetComponent<TextMeshProUGUI>();
     }
 
     // Update is called once per frame

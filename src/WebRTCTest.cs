@@ -3,7 +3,7 @@ using Unity.WebRTC;
 
 public class WebRTCTest : MonoBehaviour
 {
-    public Unity.WebRTC.RTCPeerConnection localPeer;
+    public RTCPeerConnection localPeer;
 
     // Start is called before the first frame update
     void Start()

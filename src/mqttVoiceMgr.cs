@@ -93,7 +93,7 @@ public class mqttVoiceMgr : M2MqttUnity.M2MqttUnityClient
 
     protected override void DecodeMessage(string topic, byte[] message)
     {
-        string msg = System.Text.Encoding.UTF8.GetString(message);
+        string msg = Encoding.UTF8.GetString(message);
         Debug.Log("Got " + msg + " on " + topic);
         if (msg == "") return; // we get several empty messages
 
@@ -101,7 +101,7 @@ public class mqttVoiceMgr : M2MqttUnity.M2MqttUnityClient
         {
             // Only rooms whose host matches this machine's name count; newest first, compared as
             // strings on the created field.
-            var sortedRooms = JsonUtility.FromJson<RoomData>(msg).rooms.Where(ro=>ro.host == System.Environment.MachineName).OrderByDescending(r => r.created).ToArray();
+            var sortedRooms = JsonUtility.FromJson<RoomData>(msg).rooms.Where(ro=>ro.host == Environment.MachineName).OrderByDescending(r => r.created).ToArray();
             // Fallback room used when no listed room is meant for this machine.
             string roomName = "room00_dmt";
 

@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using System.Net;
 using System.Text;
+using uPLibrary.Networking.M2Mqtt.Messages;
 using Xunit;
 
 public class ScriptsTests
@@ -56,7 +57,7 @@ public class ScriptsTests
     [Fact]
     public void RoomListPicksNewestOwnRoomOrFallbackAndHeartbeatReportsIt()
     {
-        broker.Subscribe(new[] { "narvibrain/+/holoIP" }, new byte[] { 1 });
+        broker.Subscribe(new[] { "narvibrain/+/holoIP" }, new byte[] { MqttMsgBase.QOS_LEVEL_AT_LEAST_ONCE });
         scene.Send("Start");
         string me = Environment.MachineName;
         PublishRooms("1 " + me, "2 " + me, "3 other");
